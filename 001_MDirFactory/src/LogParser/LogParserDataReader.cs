@@ -5,7 +5,7 @@ using System.Collections;
 
 namespace Data.LogParser
 {
-	public class LogParserDataReader: System.Data.IDataReader
+	public class LogParserDataReader: System.Data.IDataReader, IEnumerable
 	{
 		private int _depth=0;
 		private bool _isClosed=false;

@@ -7,7 +7,7 @@ using System.IO;
 
 namespace RENRITIA.MDirProv2
 {
-    public class MDirDataReader: DbDataReader
+    public class MDirDataReader: DbDataReader, IEnumerable
     {
         internal MDirDataReader()
         {

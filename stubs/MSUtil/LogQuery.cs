@@ -54,33 +54,36 @@ namespace MSUtil
 				List<string> columns=new List<string>();
 				foreach (string file in files)
 				{
-					string[] fields=new string[0];
+					SqliteCommand insert=null;
 					foreach (string line in File.ReadLines(file))
 					{
 						if (line.StartsWith("#Fields:"))
 						{
-							fields=line.Substring(8).Split(' ', StringSplitOptions.RemoveEmptyEntries);
-							foreach (string f in fields)
-								if (!columns.Contains(f))
-								{
-									string column="\"" + f + "\"";
-									new SqliteCommand(columns.Count==0 ? "create table logfile (" + column + ")" : "alter table logfile add column " + column, db).ExecuteNonQuery();
-									columns.Add(f);
-								}
-						}
-						else if (fields.Length>0 && line.Length>0 && !line.StartsWith("#"))
-						{
-							string[] values=line.Split(' ');
-							SqliteCommand insert=new SqliteCommand("", db);
+							string[] fields=line.Substring(8).Split(' ', StringSplitOptions.RemoveEmptyEntries);
 							List<string> names=new List<string>(), parameters=new List<string>();
-							for (int i=0; i<fields.Length && i<values.Length; i++)
+							insert=new SqliteCommand("", db);
+							for (int i=0; i<fields.Length; i++)
 							{
-								names.Add("\"" + fields[i] + "\"");
+								string column="\"" + fields[i] + "\"";
+								if (!columns.Contains(fields[i]))
+								{
+									new SqliteCommand(columns.Count==0 ? "create table logfile (" + column + ")" : "alter table logfile add column " + column, db).ExecuteNonQuery();
+									columns.Add(fields[i]);
+								}
+								names.Add(column);
 								parameters.Add("$p" + i);
-								long number;
-								insert.Parameters.AddWithValue("$p" + i, long.TryParse(values[i], out number) ? (object) number : values[i]);
+								insert.Parameters.AddWithValue("$p" + i, DBNull.Value);
 							}
 							insert.CommandText="insert into logfile (" + string.Join(",", names) + ") values (" + string.Join(",", parameters) + ")";
+						}
+						else if (insert!=null && line.Length>0 && !line.StartsWith("#"))
+						{
+							string[] values=line.Split(' ');
+							for (int i=0; i<insert.Parameters.Count; i++)
+							{
+								long number;
+								insert.Parameters[i].Value=i>=values.Length ? DBNull.Value : long.TryParse(values[i], out number) ? (object) number : values[i];
+							}
 							insert.ExecuteNonQuery();
 						}
 					}

@@ -88,6 +88,11 @@ namespace Tests
 
 			reader.Close();
 			Assert.Equal(ConnectionState.Closed, connection.State);
+
+			connection.Open();
+			using (IDataReader disposed=new LogParserCommand(Query(), connection).ExecuteReader(CommandBehavior.CloseConnection))
+				Assert.True(disposed.Read());
+			Assert.Equal(ConnectionState.Closed, connection.State);
 		}
 
 		[Fact]

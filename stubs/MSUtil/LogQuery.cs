@@ -26,6 +26,7 @@ namespace MSUtil
 		ILogRecord getRecord();
 		void moveNext();
 		bool atEnd();
+		void close();
 		string lastError { get; }
 	}
 
@@ -150,6 +151,7 @@ namespace MSUtil
 		public ILogRecord getRecord() { return new LogRecord(_rows[_current]); }
 		public void moveNext() { _current++; }
 		public bool atEnd() { return _current>=_rows.Count; }
+		public void close() { _rows.Clear(); }
 		public string lastError { get { return ""; } }
 	}
 

@@ -40,7 +40,7 @@ namespace Data.LogParser
 
 		public void Dispose()
 		{
-			
+			Close();
 		}
 
 		void NotSupported()
@@ -92,6 +92,10 @@ namespace Data.LogParser
 		{
 			System.Diagnostics.Debug.WriteLine("LogParserDataReader.Close", "LogParserDataReader");
 			_isClosed=true;
+			if (rs!=null)
+				rs.close();
+			rs=null;
+			_lp=null;
 			if (_Connection!=null)
 				_Connection.Close();
 		}

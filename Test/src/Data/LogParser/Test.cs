@@ -28,12 +28,11 @@ namespace Data.LogParser
                     for (int i = 0; i < dataReader.FieldCount; i++)
                         Console.WriteLine("Column {0}: {1}", dataReader.GetName(i), dataReader[i]);
                     object[] vals = new object[dataReader.FieldCount];
-                    int overWhelm = dataReader.GetValues(vals);
+                    int valueCount = dataReader.GetValues(vals);
                     Console.WriteLine(vals[1].ToString());
                     
-                    object k = null;
-                    k = dataReader.GetValue(1);
-                    Console.WriteLine(k.ToString());
+                    object value = dataReader.GetValue(1);
+                    Console.WriteLine(value.ToString());
                 }
 
                 // Use the DataAdapter object a la ADO.NET
@@ -73,9 +72,8 @@ namespace Data.LogParser
                 Console.WriteLine("No of Tables: {0}  Table content ...\r\n", dataset.Tables.Count);
                 Console.Read();
 
-                foreach (DataTable dataTable in dataset.Tables)
+                foreach (DataTable tbl in dataset.Tables)
                 {
-                    DataTable tbl = dataTable;
                     Console.WriteLine("TableName = " + tbl.TableName);
                     Console.WriteLine("{0}","---------");
                     

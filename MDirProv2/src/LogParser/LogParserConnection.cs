@@ -57,9 +57,9 @@ namespace Data.LogParser
 		public IDbCommand CreateCommand()
 		{
 			System.Diagnostics.Debug.WriteLine("LogParserConnection.CreateCommand", "LogParserConnection");
-			IDbCommand ld=new LogParserCommand();
-			ld.Connection=this;
-			return ld;
+			IDbCommand cmd=new LogParserCommand();
+			cmd.Connection=this;
+			return cmd;
 		}
 		public void Open()
 		{
